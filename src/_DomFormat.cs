@@ -520,9 +520,9 @@ public class MapLayer {
   public MapLayer(int depth, RandomStream rnd) {
     // Three layers form one section. Example: depth 7 gives dlvl 3, and is neither the top (6) nor
     // the bottom (8) of its section.
-    dlvl = (depth / 3)+1;
-    isTopOfSection = (depth % 3) == 0;
-    isBottomOfSection = (depth % 3) == 2;
+    dlvl = (depth / sectionLayers)+1;
+    isTopOfSection = (depth % sectionLayers) == 0;
+    isBottomOfSection = (depth % sectionLayers) == 2;
     passages = new Room[0];
     traps = new Trap[0];
     // Frequency tables are built once per section, on its top layer only. The array is indexed by
@@ -568,19 +568,19 @@ public class MapLayer {
   }
 
   public static bool SameSectionDepth(int d1, int d2) {
-    return (d1 / 3) == (d2 / 3);
+    return (d1 / sectionLayers) == (d2 / sectionLayers);
   }
 
   public static bool SameSection(Room r1, Room r2) {
-    return r1.branch == r2.branch && r1.depth / 3 == r2.depth / 3;
+    return r1.branch == r2.branch && r1.depth / sectionLayers == r2.depth / sectionLayers;
   }
 
   public static int TopOfSection(int depth) {
-    return depth - (depth % 3);
+    return depth - (depth % sectionLayers);
   }
 
   public static bool MonsterEasyEnoughForRoom(MonsterType mt, Room r, int allowMoreDifficult) {
-    return mt.difficulty <= (r.depth / 3) + allowMoreDifficult;
+    return mt.difficulty <= (r.depth / sectionLayers) + allowMoreDifficult;
   }
 
   public static int MonsterFrequencyFrom(MonsterType mt) {
