@@ -322,7 +322,7 @@ public class MonsterType {
       pluralName = Util.Plural(name, true);
       if (sex == Sex.Plural)
         if (name == "wasp")
-          pluralName = ("swarms of " + pluralName);
+          pluralName = "swarms of " + pluralName;
         else
           pluralName = "groups of " + pluralName;
     }
@@ -533,9 +533,7 @@ public class MapLayer {
       for (int bi = (int)Branch.Main; bi < (int)Branch.Angel; bi++) {
         // Each branch draws its own seed, so a branch's table does not depend on how many numbers
         // the other branches consume.
-        int seed = rnd.Next();
-        RandomStream rmf = new RandomStream(seed);
-        int[] freqCount = new int[mtl.Length];
+        RandomStream rmf = new RandomStream(rnd.Next());
         int tfreq = 0;
         int numFreq = 0;
         for (int mi = 0; mi < mtl.Length; mi++) {
@@ -555,14 +553,14 @@ public class MapLayer {
         tfreq = 0;
         numFreq = 0;
         for (int mi = 0; mi < mtl.Length; mi++) {
-          int f = Mathf.FloorToInt(mtl[mi].tempFrequency);
+          int f = mtl[mi].tempFrequency;
           if (f > 0) {
             monsterFrequencySelection[bi].likely[numFreq++] = mi;
             for (int k = f; k > 0; k--)
               monsterFrequencySelection[bi].freq[tfreq++] = mi;
           }
         }
-        Array.Sort(monsterFrequencySelection[bi].likely, new Comparison<int>(((Dungeon)Dungeon.instance).ByMonsterTypeTempFrequency));
+        Array.Sort(monsterFrequencySelection[bi].likely, Dungeon.instance.ByMonsterTypeTempFrequency);
       }
     }
   }
