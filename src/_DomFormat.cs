@@ -43,8 +43,8 @@ public class InventorySpec {
           prevOr = false;
         continue;
       }
-      // A zero chance only logs; the roll below still rejects the entry every time, because
-      // NextDouble is never above zero and below zero at once.
+      // A zero chance only logs; the roll below still rejects the entry unless NextDouble returns
+      // exactly zero.
       if (newItemSpecs[ni].chance == 0)
         Debug.LogError(newItemSpecs[ni].items + ": 0 chance");
       // A roll above chance rejects this entry and clears prevOr, so the next entry in an or-chain
@@ -420,8 +420,8 @@ public class MonsterType {
   }
 
   public static int LevelForDepth(float y) {
-    // Depth is measured along y going downward. Example: y = -150 gives (160)/70 = 2, and y = 10
-    // or above gives 0.
+    // Depth is measured along y going downward. Example: y = -150 gives (160)/70 = 2, and any y
+    // above -60 and below 80 gives 0.
     return (int)((10 - y) / 70);
   }
 
